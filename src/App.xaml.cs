@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace FlightRecordViewer
+{
+    public partial class App : Application
+    {
+    }
+}

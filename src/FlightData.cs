@@ -86,9 +86,7 @@ namespace FlightRecordViewer
                 }
                 else
                 {
-                    // The labels are swapped relative to the values: 経度 is printed with Latitude
-                    // and 緯度 with Longitude.
-                    return $"経度:{TakeOffPositionOrg.Latitude},緯度:{TakeOffPositionOrg.Longitude}";
+                    return $"緯度:{TakeOffPositionOrg.Latitude},経度:{TakeOffPositionOrg.Longitude}";
                 }
             }
         }
@@ -102,7 +100,7 @@ namespace FlightRecordViewer
                 }
                 else
                 {
-                    return $"経度:{LandingPositionOrg.Latitude},緯度:{LandingPositionOrg.Longitude}";
+                    return $"緯度:{LandingPositionOrg.Latitude},経度:{LandingPositionOrg.Longitude}";
                 }
             }
         }

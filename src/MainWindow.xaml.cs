@@ -141,10 +141,10 @@ namespace FlightRecordViewer
 
 
             //半角カンマで分割する
-            if (block != null && block.Text != null && block.Text.StartsWith("経度"))
+            if (block != null && block.Text != null && block.Text.StartsWith("緯度"))
             {
                 // The cell text is split on ':' and ','. Parts 1 and 3 are used as the two
-                // numbers, so the text is taken to look like "経度:x,緯度:y".
+                // numbers, so the text is taken to look like "緯度:x,経度:y".
                 var position = block.Text.Split(new char[] { ':', ',' });
                 string url = $"https://www.google.co.jp/maps?q={position[1]},{position[3]}&z=20&t=h";
 
@@ -288,9 +288,7 @@ namespace FlightRecordViewer
         {
             IList listViewItems = target.SelectedItems;
 
-            // SelectedItems is a live list: removing a row from the source also drops it from the
-            // selection, so the count and the indexes shift while this loop runs.
-            for (int i = 0; i < listViewItems.Count; i++)
+            for (int i = listViewItems.Count - 1; i >= 0; i--)
             {
                 //定義したクラスにキャストして代入する
                 FlightDialys dialyData = (FlightDialys)listViewItems[i];
@@ -299,6 +297,8 @@ namespace FlightRecordViewer
                 if (index != -1)
                     _flightDialyDatas.RemoveAt(index);
             }
+
+            PutTotalFlightTime();
         }
 
         // 高度グラフ表示処理
@@ -351,7 +351,7 @@ namespace FlightRecordViewer
             altitude_canvas.Children.Clear();
 
             // 分時点線
-            for (int i = 0; i < keikadaysec.Minutes; i++)
+            for (int i = 0; i < (int)keikadaysec.TotalMinutes; i++)
             {
                 TimeSpan addsec = new TimeSpan(0, i + 1, 0);
                 DateTime horLineTimeMin = _flightDataInfo.BeginDateTime + addsec;
@@ -460,15 +460,16 @@ namespace FlightRecordViewer
                 };
                 altitude_canvas.Children.Add(graph);
                 preData = pos;
+                preAltitude = pos.Position.Altitude;
             }
 
             //選択フライト箇所表示
             for (int i = 0; i < _selectTime.Count; i++)
             {
-                // An end that is missing falls back to a plot edge. The begin falls back to the
-                // left margin, and the end falls back to xMax with no margin added.
+                // An end that is missing falls back to a plot edge: the begin to the left margin,
+                // the end to the right end of the plot.
                 double begin_offset = _selectTime[i].beginTime != null ? margin_LTop + GetAltitudeCanvasHolizontalPosition(_flightDataInfo.BeginDateTime, keikadaymilsec, (DateTime)_selectTime[i].beginTime, xMax) : margin_LTop;
-                double end_offset = _selectTime[i].endTime != null ? margin_LTop + GetAltitudeCanvasHolizontalPosition(_flightDataInfo.BeginDateTime, keikadaymilsec, (DateTime)_selectTime[i].endTime, xMax) : xMax;
+                double end_offset = _selectTime[i].endTime != null ? margin_LTop + GetAltitudeCanvasHolizontalPosition(_flightDataInfo.BeginDateTime, keikadaymilsec, (DateTime)_selectTime[i].endTime, xMax) : margin_LTop + xMax;
 
                 Rectangle rect = new Rectangle
                 {

@@ -80,8 +80,8 @@ namespace FlightRecordViewer.Tests
             var rows = Dialys(Analyse(TwoFiles));
 
             Assert.Equal("2024/05/01", rows[0].FlightDate);
-            Assert.Equal("経度:35.1001,緯度:139.2001", rows[0].TakeOffPosition);
-            Assert.Equal("経度:35.1003,緯度:139.2003", rows[0].LandingPosition);
+            Assert.Equal("緯度:35.1001,経度:139.2001", rows[0].TakeOffPosition);
+            Assert.Equal("緯度:35.1003,経度:139.2003", rows[0].LandingPosition);
             Assert.Equal("10:00:05", rows[0].TakeOffTime);
             Assert.Equal("10:12:35", rows[0].LandingTime);
             Assert.Equal("00:12:30", rows[0].FlightTime);

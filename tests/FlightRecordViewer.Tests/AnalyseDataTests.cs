@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FlightRecordViewer;
 using Xunit;
 
 namespace FlightRecordViewer.Tests

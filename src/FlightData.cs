@@ -41,7 +41,7 @@ namespace FlightRecordViewer
     {
         /// <summary>
         /// Escaped colons make this a TimeSpan custom format; "hh" wraps at 24, so a 25-hour span
-        /// prints as 01:00:00.
+        /// prints as 01:00:00. The total flight time is therefore written with whole hours.
         /// </summary>
         static private readonly string FLIGHT_TIME_FORMAT = @"hh\:mm\:ss";
         static public readonly string NOT_FLIGHT_TIME = "不明";
@@ -86,7 +86,7 @@ namespace FlightRecordViewer
                 }
                 else
                 {
-                    return $"緯度:{TakeOffPositionOrg.Latitude},経度:{TakeOffPositionOrg.Longitude}";
+                    return FormattableString.Invariant($"緯度:{TakeOffPositionOrg.Latitude},経度:{TakeOffPositionOrg.Longitude}");
                 }
             }
         }
@@ -100,7 +100,7 @@ namespace FlightRecordViewer
                 }
                 else
                 {
-                    return $"緯度:{LandingPositionOrg.Latitude},経度:{LandingPositionOrg.Longitude}";
+                    return FormattableString.Invariant($"緯度:{LandingPositionOrg.Latitude},経度:{LandingPositionOrg.Longitude}");
                 }
             }
         }
@@ -176,7 +176,7 @@ namespace FlightRecordViewer
 
         public void SetTotalFlightTime(TimeSpan time)
         {
-            this.TotalFlightTime = time.ToString(FLIGHT_TIME_FORMAT);
+            this.TotalFlightTime = $"{(int)time.TotalHours:00}:{time.ToString(@"mm\:ss")}";
         }
 
     }

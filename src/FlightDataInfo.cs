@@ -79,7 +79,7 @@ namespace FlightRecordViewer
             DateTime endDateTime = System.DateTime.Now;
 
             FlightPosition prevNoAltitudePosition = new FlightPosition(0,0,0,0);
-            FlightPosition prevAltitudePosition = new FlightPosition(0, 0, 0, 0);
+            FlightPosition prevAltitudePosition = new FlightPosition(0, 0, double.NaN, 0);
             list.ForEach((FlightData flightData) =>
             {
                 if (firstData)
@@ -119,8 +119,8 @@ namespace FlightRecordViewer
                     NoAtlitudeFlightDatas.Add(new FlightData(flightData.Number, flightData.Position, flightData.DateTime));
                     prevNoAltitudePosition = flightData.Position;
                 }
-                // Keeps a point only when relative altitude changed; a first point at altitude 0
-                // is dropped.
+                // Keeps a point only when relative altitude changed; the NaN start keeps the first
+                // point whatever its altitude.
                 if(prevAltitudePosition.Altitude != flightData.Position.Altitude)
                 {
                     AtlitudeFlightDatas.Add(new FlightData(flightData.Number, flightData.Position, flightData.DateTime));

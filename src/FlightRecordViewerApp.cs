@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace FlightRecordViewer
 {
@@ -92,17 +93,16 @@ namespace FlightRecordViewer
                                     // Used for both altitudes when the rel/abs pair is missing.
                                     string alternalAltitudeString = GetString(stringData, "altitude: ", "]");
 
-                                    // double.Parse follows the current culture, so a comma-decimal
-                                    // locale misreads these values.
-                                    FlightPosition position = new FlightPosition(double.Parse(latitudeString),
-                                        double.Parse(longitudeString),
-                                        String.IsNullOrEmpty(relAtltitudeString) ? double.Parse(alternalAltitudeString) : double.Parse(GetString(stringData, "[rel_alt: ", " abs_alt:")),
-                                        String.IsNullOrEmpty(absAtltitudeString) ? double.Parse(alternalAltitudeString) : double.Parse(absAtltitudeString));
+                                    // The log writes a decimal point whatever the PC's locale.
+                                    FlightPosition position = new FlightPosition(double.Parse(latitudeString, CultureInfo.InvariantCulture),
+                                        double.Parse(longitudeString, CultureInfo.InvariantCulture),
+                                        String.IsNullOrEmpty(relAtltitudeString) ? double.Parse(alternalAltitudeString, CultureInfo.InvariantCulture) : double.Parse(GetString(stringData, "[rel_alt: ", " abs_alt:"), CultureInfo.InvariantCulture),
+                                        String.IsNullOrEmpty(absAtltitudeString) ? double.Parse(alternalAltitudeString, CultureInfo.InvariantCulture) : double.Parse(absAtltitudeString, CultureInfo.InvariantCulture));
 
                                     if (flightDatas.Count == 0)
                                     {
-                                        // Initial state comes from the first point so a log
-                                        // starting airborne opens a flight at that point.
+                                        // Initial state comes from the first point: a log starting
+                                        // airborne opens a flight whose take-off was not recorded.
                                         flightStatus = (position.Altitude == 0) ? FLIGHT_STATUS.Landing : FLIGHT_STATUS.TakeOff;
                                     }
 
@@ -125,8 +125,8 @@ namespace FlightRecordViewer
                                                 LandingPosition = position;
 
                                                 // Flight closed on the first zero altitude; a log
-                                                // starting airborne gives an entry whose take-off is
-                                                // that first point.
+                                                // starting airborne gives an entry with a null
+                                                // take-off (記録なし).
                                                 flightStatusList.Add(new FlightStatus(tekeOffDateTime, landingDateTime, takeOffPosition, LandingPosition));
 
                                                 tekeOffDateTime = null;

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -59,9 +60,9 @@ namespace FlightRecordViewer
             if (fileDialog.ShowDialog() == true)
             {
                 List<string> contents = new List<string>();   // Flightrecorderの動画と同じ名前に/1,/2,/3…と番号をつけた字幕ファイルをマルチファイルセレクトしたものが入る
-                // Files are sorted by name, ignoring case, so the numbered parts of one recording
-                // are read in sequence and their lines form one continuous log.
-                fileDialog.FileNames.OrderBy(s => s, StringComparer.OrdinalIgnoreCase)
+                // Files are sorted by name, ignoring case and with numbers by value (2 before 10), so
+                // the numbered parts of one recording are read in sequence and form one continuous log.
+                fileDialog.FileNames.OrderBy(s => s, StringComparer.Create(CultureInfo.InvariantCulture, CompareOptions.IgnoreCase | CompareOptions.NumericOrdering))
                 .ToList()
                 .ForEach(file =>
                 {
@@ -76,7 +77,14 @@ namespace FlightRecordViewer
                 });
 
                 // 得られた情報をグラフ展開(アプリの処理を呼び出して、データを得る)
-                _flightDataInfo = _app.AnalyseData(contents);
+                var flightDataInfo = _app.AnalyseData(contents);
+                // 読めない行があった(null)か位置情報が1つもない時は、表示中のデータを残す
+                if (flightDataInfo == null || flightDataInfo.FlightDatas.Count == 0)
+                {
+                    MessageBox.Show("飛行データを読み込めませんでした", "読込エラー", MessageBoxButton.OK);
+                    return;
+                }
+                _flightDataInfo = flightDataInfo;
 
                 _flightDatas.Clear();
                 // The view lists are refilled from the new analysis; any earlier merges and

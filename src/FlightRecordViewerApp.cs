@@ -96,7 +96,7 @@ namespace FlightRecordViewer
                                     // The log writes a decimal point whatever the PC's locale.
                                     FlightPosition position = new FlightPosition(double.Parse(latitudeString, CultureInfo.InvariantCulture),
                                         double.Parse(longitudeString, CultureInfo.InvariantCulture),
-                                        String.IsNullOrEmpty(relAtltitudeString) ? double.Parse(alternalAltitudeString, CultureInfo.InvariantCulture) : double.Parse(GetString(stringData, "[rel_alt: ", " abs_alt:"), CultureInfo.InvariantCulture),
+                                        String.IsNullOrEmpty(relAtltitudeString) ? double.Parse(alternalAltitudeString, CultureInfo.InvariantCulture) : double.Parse(relAtltitudeString, CultureInfo.InvariantCulture),
                                         String.IsNullOrEmpty(absAtltitudeString) ? double.Parse(alternalAltitudeString, CultureInfo.InvariantCulture) : double.Parse(absAtltitudeString, CultureInfo.InvariantCulture));
 
                                     if (flightDatas.Count == 0)

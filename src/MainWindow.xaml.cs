@@ -316,7 +316,7 @@ namespace FlightRecordViewer
                 return;
 
             //飛行データ個数
-            int length = _flightDataInfo!.FlightDatas.Count;
+            int length = _flightDataInfo.FlightDatas.Count;
 
             //キャンバスマージンサイズ
             int margin_LTop = 60;
@@ -344,7 +344,7 @@ namespace FlightRecordViewer
             // When the samples outnumber the horizontal pixels, one piece is drawn per pixel and
             // the step grows instead. With 7000 samples and xMax 500, 1000 > 500, so segment
             // becomes 500 and square becomes 14.
-            if ((length / 7) > xMax)
+            if ((length / square) > xMax)
             {
                 segment = (int)xMax;
                 square = (int)(length / xMax);
@@ -512,7 +512,7 @@ namespace FlightRecordViewer
 
              
             //飛行データ個数
-            int length = _flightDataInfo!.FlightDatas.Count;
+            int length = _flightDataInfo.FlightDatas.Count;
 
             //キャンバスマージンサイズ
             int margin_LTop = 20;

@@ -58,8 +58,8 @@ namespace FlightRecordViewer
         public DateTime BeginDateTime { get; }
         public DateTime EndDateTime { get; }
 
-        public List<FlightData> NoAtlitudeFlightDatas { get; } = new List<FlightData>();
-        public List<FlightData> AtlitudeFlightDatas { get; } = new List<FlightData>();
+        public List<FlightData> NoAltitudeFlightDatas { get; } = new List<FlightData>();
+        public List<FlightData> AltitudeFlightDatas { get; } = new List<FlightData>();
         public List<FlightData> FlightDatas { get; }
 
         public List<FlightStatus> FlightStatuses { get; }
@@ -116,14 +116,14 @@ namespace FlightRecordViewer
                 if (prevNoAltitudePosition.Longitude != flightData.Position.Longitude ||
                     prevNoAltitudePosition.Latitude != flightData.Position.Latitude)
                 {
-                    NoAtlitudeFlightDatas.Add(new FlightData(flightData.Number, flightData.Position, flightData.DateTime));
+                    NoAltitudeFlightDatas.Add(new FlightData(flightData.Number, flightData.Position, flightData.DateTime));
                     prevNoAltitudePosition = flightData.Position;
                 }
                 // Keeps a point only when relative altitude changed; the NaN start keeps the first
                 // point whatever its altitude.
                 if(prevAltitudePosition.Altitude != flightData.Position.Altitude)
                 {
-                    AtlitudeFlightDatas.Add(new FlightData(flightData.Number, flightData.Position, flightData.DateTime));
+                    AltitudeFlightDatas.Add(new FlightData(flightData.Number, flightData.Position, flightData.DateTime));
                     prevAltitudePosition = flightData.Position;
                 }
             }

@@ -41,10 +41,10 @@ namespace FlightRecordViewer
             FlightRecordViewerApp.ANALYSE_STATUS status = FlightRecordViewerApp.ANALYSE_STATUS.SearchNumber;
             FlightRecordViewerApp.FLIGHT_STATUS flightStatus = FlightRecordViewerApp.FLIGHT_STATUS.Landing;
 
-            DateTime? tekeOffDateTime = null;
+            DateTime? takeOffDateTime = null;
             DateTime? landingDateTime = null;
             FlightPosition? takeOffPosition = null;
-            FlightPosition? LandingPosition = null;
+            FlightPosition? landingPosition = null;
 
 
             try
@@ -88,16 +88,16 @@ namespace FlightRecordViewer
                                     string longitudeString = GetString(stringData, "[longitude: ", "]");
                                     // rel_alt is read up to " abs_alt:", so both must sit inside
                                     // one bracket.
-                                    string relAtltitudeString = GetString(stringData, "[rel_alt: ", " abs_alt:");
-                                    string absAtltitudeString = GetString(stringData, "abs_alt: ", "]");
+                                    string relAltitudeString = GetString(stringData, "[rel_alt: ", " abs_alt:");
+                                    string absAltitudeString = GetString(stringData, "abs_alt: ", "]");
                                     // Used for both altitudes when the rel/abs pair is missing.
                                     string alternalAltitudeString = GetString(stringData, "altitude: ", "]");
 
                                     // The log writes a decimal point whatever the PC's locale.
                                     FlightPosition position = new FlightPosition(double.Parse(latitudeString, CultureInfo.InvariantCulture),
                                         double.Parse(longitudeString, CultureInfo.InvariantCulture),
-                                        String.IsNullOrEmpty(relAtltitudeString) ? double.Parse(alternalAltitudeString, CultureInfo.InvariantCulture) : double.Parse(relAtltitudeString, CultureInfo.InvariantCulture),
-                                        String.IsNullOrEmpty(absAtltitudeString) ? double.Parse(alternalAltitudeString, CultureInfo.InvariantCulture) : double.Parse(absAtltitudeString, CultureInfo.InvariantCulture));
+                                        String.IsNullOrEmpty(relAltitudeString) ? double.Parse(alternalAltitudeString, CultureInfo.InvariantCulture) : double.Parse(relAltitudeString, CultureInfo.InvariantCulture),
+                                        String.IsNullOrEmpty(absAltitudeString) ? double.Parse(alternalAltitudeString, CultureInfo.InvariantCulture) : double.Parse(absAltitudeString, CultureInfo.InvariantCulture));
 
                                     if (flightDatas.Count == 0)
                                     {
@@ -113,7 +113,7 @@ namespace FlightRecordViewer
                                             // negative, counts as airborne.
                                             if ( position.Altitude != 0)
                                             {
-                                                tekeOffDateTime = dateTime;
+                                                takeOffDateTime = dateTime;
                                                 takeOffPosition = position;
                                                 flightStatus = FLIGHT_STATUS.TakeOff;
                                             }
@@ -122,17 +122,17 @@ namespace FlightRecordViewer
                                             if (position.Altitude == 0)
                                             {
                                                 landingDateTime = dateTime;
-                                                LandingPosition = position;
+                                                landingPosition = position;
 
                                                 // Flight closed on the first zero altitude; a log
                                                 // starting airborne gives an entry with a null
                                                 // take-off (記録なし).
-                                                flightStatusList.Add(new FlightStatus(tekeOffDateTime, landingDateTime, takeOffPosition, LandingPosition));
+                                                flightStatusList.Add(new FlightStatus(takeOffDateTime, landingDateTime, takeOffPosition, landingPosition));
 
-                                                tekeOffDateTime = null;
+                                                takeOffDateTime = null;
                                                 landingDateTime  = null;
                                                 takeOffPosition = null;
-                                                LandingPosition = null;
+                                                landingPosition = null;
                                                 flightStatus = FLIGHT_STATUS.Landing;
                                             }
                                             break;
@@ -149,9 +149,9 @@ namespace FlightRecordViewer
                 );
 
             // Saves a flight still open at end of log, with null landing data.
-            if (tekeOffDateTime != null || landingDateTime != null)
+            if (takeOffDateTime != null || landingDateTime != null)
             {
-                flightStatusList.Add(new FlightStatus(tekeOffDateTime, landingDateTime, takeOffPosition, LandingPosition));
+                flightStatusList.Add(new FlightStatus(takeOffDateTime, landingDateTime, takeOffPosition, landingPosition));
             }
             ret = new FlightDataInfo(flightDatas, flightStatusList);
             }

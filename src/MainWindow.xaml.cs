@@ -225,29 +225,29 @@ namespace FlightRecordViewer
                 return;
             }
 
-            FlightDialys moreDialyData;
-            FlightDialys blkDialyData;
+            FlightDialys earlierDialyData;
+            FlightDialys laterDialyData;
             int index;
             // The pair is ordered by take-off time. The earlier flight is kept and receives the
             // later one's landing, and the later one is removed. Equal take-off times keep
             // dialyData1.
             if (dialyData1.TakeOffTimeOrg > dialyData2.TakeOffTimeOrg)
-                moreDialyData = dialyData2;
+                earlierDialyData = dialyData2;
             else
-                moreDialyData = dialyData1;
+                earlierDialyData = dialyData1;
 
             if (dialyData1.TakeOffTimeOrg > dialyData2.TakeOffTimeOrg)
-                blkDialyData = dialyData1;
+                laterDialyData = dialyData1;
             else
-                blkDialyData = dialyData2;
+                laterDialyData = dialyData2;
 
-            index = _flightDialyDatas.IndexOf(moreDialyData);
+            index = _flightDialyDatas.IndexOf(earlierDialyData);
             // The merged row is updated in place, so PutTotalFlightTime is needed afterwards to
             // recompute every cumulative total below it.
-            _flightDialyDatas[index].LandingTimeOrg = blkDialyData.LandingTimeOrg;
-            _flightDialyDatas[index].LandingPositionOrg = blkDialyData.LandingPositionOrg;
+            _flightDialyDatas[index].LandingTimeOrg = laterDialyData.LandingTimeOrg;
+            _flightDialyDatas[index].LandingPositionOrg = laterDialyData.LandingPositionOrg;
 
-            index = _flightDialyDatas.IndexOf(blkDialyData);
+            index = _flightDialyDatas.IndexOf(laterDialyData);
             if (index != -1)
                 _flightDialyDatas.RemoveAt(index);
 
@@ -447,7 +447,7 @@ namespace FlightRecordViewer
             // 縦グラフ群表示
             var preData = _flightDataInfo.FlightDatas[0];
             var preAltitude = _flightDataInfo.FlightDatas[0].Position.Altitude;
-            bool masterSecond = false;
+            bool onGround = false;
             for (int i = 1; i < segment; i++)
             {
                 // Only every square-th sample is drawn, so at most segment - 1 line pieces are
@@ -456,15 +456,15 @@ namespace FlightRecordViewer
                 var pos = _flightDataInfo.FlightDatas[i * square];
                 // A piece whose two ends both have relative Altitude 0 is drawn thick and black,
                 // which marks time spent on the ground between flights.
-                masterSecond = (preAltitude == 0 && pos.Position.Altitude == 0) ? true : false;
+                onGround = (preAltitude == 0 && pos.Position.Altitude == 0) ? true : false;
                 Line graph = new Line
                 {
                     X1 = margin_LTop + GetAltitudeCanvasHolizontalPosition(_flightDataInfo.BeginDateTime, keikadaymilsec, preData.DateTime, xMax),
                     Y1 = margin_Top + grapMax - (preData.Position.ABSAltitude - _flightDataInfo.minPosition.ABSAltitude) / yMax * grapMax,
                     X2 = margin_LTop + GetAltitudeCanvasHolizontalPosition(_flightDataInfo.BeginDateTime, keikadaymilsec, pos.DateTime, xMax),
                     Y2 = margin_Top + grapMax - (pos.Position.ABSAltitude - _flightDataInfo.minPosition.ABSAltitude) / yMax * grapMax,
-                    StrokeThickness = masterSecond ? 2.0 : 1.0,
-                    Stroke = masterSecond ? blackPen : bluePen,
+                    StrokeThickness = onGround ? 2.0 : 1.0,
+                    Stroke = onGround ? blackPen : bluePen,
                 };
                 altitude_canvas.Children.Add(graph);
                 preData = pos;
